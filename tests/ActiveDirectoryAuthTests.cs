@@ -53,8 +53,9 @@ namespace ViewPoint.Tests
             Assert.Equal(0, result.ExitCode);
             string[] expected = { "alice | Alice | Archer | alice@test | 101", "dave | Dave | Dyer | dave@test | 104" };
             Assert.Equal(expected, result.Output.TrimEnd().Split(Environment.NewLine));
-            Assert.Contains("User Found: " + expected[0], Log());
-            Assert.Contains("User Found: " + expected[1], Log());
+            string log = Log();
+            Assert.Contains("User Found: " + expected[0], log);
+            Assert.Contains("User Found: " + expected[1], log);
         }
 
         [Theory]

@@ -74,8 +74,7 @@ namespace System.DirectoryServices.AccountManagement
 
         public bool ValidateCredentials(string userName, string password)
         {
-            Principal principal;
-            var user = Principals.TryGetValue(userName, out principal) ? principal as UserPrincipal : null;
+            var user = Principal.Find(this, userName) as UserPrincipal;
             return user != null && user.Password == password;
         }
 
