@@ -84,5 +84,19 @@ namespace ViewPoint.Tests
             Assert.Equal(exitCode, Run("--login", "corp.test", "Staff", user, password).ExitCode);
             Assert.EndsWith("]: " + logged, Log().TrimEnd());
         }
+
+        [Fact]
+        public void LoginSucceedsWhenTheLogFolderIsMissing()
+        {
+            var environment = new Dictionary<string, string>
+            {
+                ["AD_STANDIN_DIR"] = folder,
+                ["VP_TEMP_DIRECTORY"] = Path.Combine(folder, "missing")
+            };
+            var result = ProgramRunner.Run("ViewPointActiveDirectoryAuth", environment, "--login", "corp.test", "Staff", "alice", "alicepass");
+
+            Assert.Equal(0, result.ExitCode);
+            Assert.Contains("Successful Authentication", result.Output);
+        }
     }
 }

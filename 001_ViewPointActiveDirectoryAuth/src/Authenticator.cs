@@ -21,11 +21,12 @@ namespace ViewPointActiveDirectoryAuth
                 if (groupPrincipal != null)
                 {
                     // Recursive: members of nested groups are included too.
-                    var principalSearchResult = groupPrincipal.GetMembers(true);
+                    using var principalSearchResult = groupPrincipal.GetMembers(true);
                     var logger = new Logger();
 
                     foreach (Principal member in principalSearchResult)
                     {
+                        using var principal = member;
                         var user = member as UserPrincipal;
                         // Enabled is nullable; an unknown state is treated as disabled, and
                         // non-user members such as computers or groups are skipped.

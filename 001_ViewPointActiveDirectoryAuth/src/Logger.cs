@@ -28,8 +28,7 @@ namespace ViewPointActiveDirectoryAuth
 
         public void Log(string level, string message)
         {
-            // Only access-denied errors are caught; others, such as a missing directory, leave
-            // this method.
+            // Access-denied and I/O errors, such as a missing directory, are printed, not thrown.
             try
             {
                 using (StreamWriter writer = File.AppendText(logFileLocation))
@@ -37,7 +36,7 @@ namespace ViewPointActiveDirectoryAuth
                     writer.WriteLine("{0}[{1}]: {2}", DateTime.Now.ToString("yyyyMMdd HH:mm:ss"), level, message);
                 }
             }
-            catch (UnauthorizedAccessException exception)
+            catch (Exception exception) when (exception is UnauthorizedAccessException || exception is IOException)
             {
                 Console.WriteLine(exception.Message);
             }

@@ -83,11 +83,15 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
-    public abstract class Principal
+    public abstract class Principal : IDisposable
     {
         internal PrincipalContext Context;
 
         public string SamAccountName { get; internal set; }
+
+        public void Dispose()
+        {
+        }
 
         internal static Principal Find(PrincipalContext context, string name)
         {
@@ -118,6 +122,13 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
+    public class PrincipalSearchResult<T> : List<T>, IDisposable
+    {
+        public void Dispose()
+        {
+        }
+    }
+
     public class GroupPrincipal : Principal
     {
         internal string[] MemberNames;
@@ -129,9 +140,9 @@ namespace System.DirectoryServices.AccountManagement
 
         // With recursive, the members of each member group follow in turn; each principal is
         // given once, even where groups nest in a loop.
-        public IEnumerable<Principal> GetMembers(bool recursive)
+        public PrincipalSearchResult<Principal> GetMembers(bool recursive)
         {
-            var members = new List<Principal>();
+            var members = new PrincipalSearchResult<Principal>();
             var groups = new List<GroupPrincipal> { this };
             for (int i = 0; i < groups.Count; i++)
             {
