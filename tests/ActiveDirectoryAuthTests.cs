@@ -32,10 +32,15 @@ namespace ViewPoint.Tests
 
         private (int ExitCode, string Output) Run(params string[] args)
         {
+            return RunLoggingTo(folder, args);
+        }
+
+        private (int ExitCode, string Output) RunLoggingTo(string logFolder, params string[] args)
+        {
             var environment = new Dictionary<string, string>
             {
                 ["AD_STANDIN_DIR"] = folder,
-                ["VP_TEMP_DIRECTORY"] = folder
+                ["VP_TEMP_DIRECTORY"] = logFolder
             };
             return ProgramRunner.Run("ViewPointActiveDirectoryAuth", environment, args);
         }
@@ -88,12 +93,7 @@ namespace ViewPoint.Tests
         [Fact]
         public void LoginSucceedsWhenTheLogFolderIsMissing()
         {
-            var environment = new Dictionary<string, string>
-            {
-                ["AD_STANDIN_DIR"] = folder,
-                ["VP_TEMP_DIRECTORY"] = Path.Combine(folder, "missing")
-            };
-            var result = ProgramRunner.Run("ViewPointActiveDirectoryAuth", environment, "--login", "corp.test", "Staff", "alice", "alicepass");
+            var result = RunLoggingTo(Path.Combine(folder, "missing"), "--login", "corp.test", "Staff", "alice", "alicepass");
 
             Assert.Equal(0, result.ExitCode);
             Assert.Contains("Successful Authentication", result.Output);
